@@ -13,7 +13,7 @@ namespace ElteTor
         const string ICON_INSTALL = "/ElteTor;component/Images/icon_install.png";
         const string ICON_CHECK = "/ElteTor;component/Images/icon_check.png";
         const string ICON_NEW = "/ElteTor;component/Images/icon_new.png";
-        const string MKTURL = "https://market.android.com/details?id=com.obsaza.asuswebstorage&feature=search_result";
+        public const string MKTURL = "https://market.android.com/details?id=com.obsaza.asuswebstorage&feature=search_result";
         const string LOSTDIR = "LOST.DIR";
         const string AWS = @"Android\data\com.obsaza.asuswebstorage";
 

@@ -146,7 +146,7 @@ namespace ElteTor.Dialog
                     progressBar1.Visibility = Visibility.Visible;
                 }
                 label1.Content =
-                    ElteTor.Res.Strings.download_bar_msg + dispSize(value) + "/" + dispSize(hh.fileSize) ;
+                    string.Format(ElteTor.Res.Strings.download_bar_msg, di.v) + dispSize(value) + "/" + dispSize(hh.fileSize) ;
             }
         }
 
