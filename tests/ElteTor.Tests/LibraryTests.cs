@@ -39,12 +39,13 @@ namespace ElteTor.Tests
             HttpHelper hh = new HttpHelper();
             List<long> progress = new List<long>();
             string message = null;
+            byte[] written = null;
             hh.ProgressChanged += (s, e) => progress.Add(((ProgressEventArgs)e).readBytes);
-            hh.DownloadCompleted += (s, e) => message = ((ProgressEventArgs)e).messgae;
+            hh.DownloadCompleted += (s, e) => { message = ((ProgressEventArgs)e).messgae; written = File.ReadAllBytes(local); };
 
             byte[] expected = File.ReadAllBytes(Stub.StubFile(Path.Combine("storage", "BRIVERIAWebStorageSetup.exe")));
             Assert.Equal(expected.Length, hh.downloadFile(INSTALLER, local));
-            Assert.Equal(expected, File.ReadAllBytes(local));
+            Assert.Equal(expected, written);
             Assert.Equal(expected.Length, hh.fileSize);
             Assert.True(progress.Count > 2 && progress.SequenceEqual(progress.OrderBy(x => x)));
             Assert.Equal(expected.Length, progress.Last());

@@ -112,7 +112,15 @@ namespace ElteTor.Dialog
 
         void ih_InstallCompleted(object sender, System.EventArgs e)
         {
-            SetInstalled();
+            InstallEventArgs ie = e as InstallEventArgs;
+            if (ie == null)
+            {
+                SetInstalled();
+            }
+            else
+            {
+                MessageBox.Show(ie.messgae);
+            }
         }
 
         private void SetConnecting()

@@ -37,6 +37,7 @@ namespace ElteTor.Helper
                             Thread.Sleep(100);
                         }
                     };
+                    p.Close();
                     InstallCompleted(this, null);
                 }
                 catch (Exception e)
@@ -59,6 +60,7 @@ namespace ElteTor.Helper
                     Process newprocess = new Process();
                     newprocess.StartInfo.FileName = awsinstallpath;
                     newprocess.Start();
+                    newprocess.Close();
                 }
             }
         }
@@ -76,6 +78,7 @@ namespace ElteTor.Helper
                         Process newprocess = new Process();
                         newprocess.StartInfo.FileName = awsinstallpath;
                         newprocess.Start();
+                        newprocess.Close();
                     }
                     catch
                     {

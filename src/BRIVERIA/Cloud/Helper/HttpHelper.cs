@@ -82,6 +82,7 @@ namespace BRIVERIA.Cloud.Helper
 
                         if (lengthOfRead == 0)
                         {
+                            fStream.Close();
                             DownloadCompleted.Invoke(this, new ProgressEventArgs(""));
                         }
                         else
@@ -242,45 +243,47 @@ namespace BRIVERIA.Cloud.Helper
 
             DownloadInfo downloadInfo = new DownloadInfo();
 
-            XmlTextReader textReader = new XmlTextReader(url);
-            textReader.DtdProcessing = DtdProcessing.Ignore;
-
-            while (textReader.Read())
+            using (XmlTextReader textReader = new XmlTextReader(url))
             {
-                // Get the node type
-                XmlNodeType nType = textReader.NodeType;
+                textReader.DtdProcessing = DtdProcessing.Ignore;
 
-                switch (nType)
+                while (textReader.Read())
                 {
-                    case XmlNodeType.Element: // The node is an element
-                        Console.Write("<" + textReader.Name);
-                        Console.WriteLine(">");
-                        break;
+                    // Get the node type
+                    XmlNodeType nType = textReader.NodeType;
 
-                    case XmlNodeType.Text: // The node is text
+                    switch (nType)
+                    {
+                        case XmlNodeType.Element: // The node is an element
+                            Console.Write("<" + textReader.Name);
+                            Console.WriteLine(">");
+                            break;
 
-                        xmlText = textReader.Value;
-                        break;
+                        case XmlNodeType.Text: // The node is text
 
-                    case XmlNodeType.EndElement: // The node is an end element
+                            xmlText = textReader.Value;
+                            break;
 
-                        switch (textReader.Name)
-                        {
-                            case "v":
-                                downloadInfo.v = xmlText;
-                                break;
-                            case "n":
-                                downloadInfo.n = xmlText;
-                                break;
-                            case "d":
-                                downloadInfo.d = xmlText;
-                                break;
-                        }
+                        case XmlNodeType.EndElement: // The node is an end element
 
-                        break;
+                            switch (textReader.Name)
+                            {
+                                case "v":
+                                    downloadInfo.v = xmlText;
+                                    break;
+                                case "n":
+                                    downloadInfo.n = xmlText;
+                                    break;
+                                case "d":
+                                    downloadInfo.d = xmlText;
+                                    break;
+                            }
 
-                    case XmlNodeType.Attribute: // The node is an attribute
-                        break;
+                            break;
+
+                        case XmlNodeType.Attribute: // The node is an attribute
+                            break;
+                    }
                 }
             }
 

@@ -48,7 +48,7 @@ namespace BRIVERIA.Cloud.Utilities
 
                     if (locale == "" || locale == null)
                     {
-                        locale = (string)Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\International").GetValue("AcceptLanguage", "");
+                        locale = (string)(Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\International")?.GetValue("AcceptLanguage", "") ?? "");
                         string[] langs = locale.Split(',');
                         if (langs != null && langs.Length > 0)
                             locale = langs[0];
