@@ -147,7 +147,7 @@ namespace ElteTor.Dialog
                 if (hh.fileSize > 0)
                 {
                     progressBar1.IsIndeterminate = false;
-                    progressBar1.Value = (int)(value * 100 / hh.fileSize);
+                    progressBar1.Value = value * 100 / hh.fileSize;
                 }
                 if (progressBar1.Visibility == Visibility.Hidden)
                 {
