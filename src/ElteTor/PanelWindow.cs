@@ -203,8 +203,7 @@ namespace ElteTor
                     Dialog.InstallProgressDialog d = new Dialog.InstallProgressDialog();
                     d.ShowDialog();
 
-                    bool? r = d.DialogResult;
-                    if (r != null)
+                    if (d.DialogResult != null)
                     {
                         if (d.DialogResult.Value)
                         {
@@ -258,8 +257,7 @@ namespace ElteTor
 
         private bool IsAndroidAwsExisted(string p)
         {
-            bool result = System.IO.Directory.Exists(p + AWS);
-            return result;
+            return System.IO.Directory.Exists(p + AWS);
         }
 
         private void ImgPC_ImageFailed(object sender, System.Windows.ExceptionRoutedEventArgs e)

@@ -163,14 +163,12 @@ namespace BRIVERIA.Cloud.Helper
             }
             catch (WebException wextex)
             {
-                string szDebug = "downloadFileSizeFromWeb web error :" + remoteurl + ", message = " + wextex.Message + ", stack trace = " + wextex.StackTrace;
-                Log.Debug("ERROR", szDebug);
+                Log.Debug("ERROR", "downloadFileSizeFromWeb web error :" + remoteurl + ", message = " + wextex.Message + ", stack trace = " + wextex.StackTrace);
                 return -888;
             }
             catch (Exception ex)
             {
-                string szDebug = "downloadFileSizeFromWeb error : " + remoteurl + ", message = " + ex.Message + ", stack trace = " + ex.StackTrace;
-                Log.Debug("ERROR", szDebug);
+                Log.Debug("ERROR", "downloadFileSizeFromWeb error : " + remoteurl + ", message = " + ex.Message + ", stack trace = " + ex.StackTrace);
             }
             finally
             {
@@ -249,10 +247,7 @@ namespace BRIVERIA.Cloud.Helper
 
                 while (textReader.Read())
                 {
-                    // Get the node type
-                    XmlNodeType nType = textReader.NodeType;
-
-                    switch (nType)
+                    switch (textReader.NodeType)
                     {
                         case XmlNodeType.Element: // The node is an element
                             Console.Write("<" + textReader.Name);
