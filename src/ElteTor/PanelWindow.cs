@@ -22,7 +22,7 @@ namespace ElteTor
         private delegate void SetPCCheckdVisibilityCallback(bool v);
         private delegate void SetPCGridVisibilityCallback(System.Windows.Controls.Grid grid);
         public bool isAllowClose = false;
-        String androidDrives;
+        String androidDrive;
         Boolean isUpdated = false;
         int retryCnts;
 
@@ -47,7 +47,7 @@ namespace ElteTor
             pc_new.MouseDown += new System.Windows.Input.MouseButtonEventHandler(ImgPC_MouseDown);
             pc_download.MouseDown += new System.Windows.Input.MouseButtonEventHandler(ImgPC_MouseDown);
 
-            System.Threading.Thread getPCStatus = new System.Threading.Thread(new System.Threading.ThreadStart(ThreadProcSafe));
+            System.Threading.Thread getPCStatus = new System.Threading.Thread(new System.Threading.ThreadStart(ThreadGetPCStatus));
             getPCStatus.Start();
         }
 
@@ -66,8 +66,8 @@ namespace ElteTor
 
         void driveDetector_DeviceRemoved(object sender, Utilities.DriveDetectorEventArgs e)
         {
-            if (e.Drive.Equals(androidDrives)) {
-                androidDrives = null;
+            if (e.Drive.Equals(androidDrive)) {
+                androidDrive = null;
                 android_download.Visibility = Visibility.Hidden;
                 an_check.Visibility = Visibility.Hidden;
             }
@@ -77,7 +77,7 @@ namespace ElteTor
         {
             if (IsAndroid(e.Drive))
             {
-                androidDrives = e.Drive;//以後移出顯示安卓裝置時使用 
+                androidDrive = e.Drive;//以後移出顯示安卓裝置時使用 
                 if (!IsAndroidAwsExisted(e.Drive))
                 {
                     android_download.Visibility = Visibility.Visible;
@@ -162,7 +162,7 @@ namespace ElteTor
             }
         }
 
-        private void ThreadProcSafe()
+        private void ThreadGetPCStatus()
         {
             if (BRIVERIA.Cloud.Utilities.SimpleReg.getWinAwsVersion() == null)
             {
